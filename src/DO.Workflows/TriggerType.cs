@@ -1,0 +1,7 @@
+namespace DO.Workflows
+{
+    public enum TriggerType
+    {
+        Timer
+    }
+}

@@ -1,0 +1,119 @@
+-- The Workflow database for MariaDB, standing in for the SQL Server the DALC code was written for.
+-- Procedure parameters carry a p prefix: a parameter named like a column hides that column.
+
+CREATE TABLE Workflow
+(
+    WorkflowID CHAR(36) NOT NULL PRIMARY KEY,
+    WorkflowName VARCHAR(255) NOT NULL,
+    FileName VARCHAR(255) NULL,
+    Version VARCHAR(50) NOT NULL,
+    Author VARCHAR(255) NULL,
+    CreatedOn DATETIME NULL,
+    ModifiedOn DATETIME NULL,
+    Data LONGTEXT NOT NULL,
+    UNIQUE (WorkflowName, Version)
+);
+
+CREATE TABLE Component
+(
+    ComponentID CHAR(36) NOT NULL PRIMARY KEY,
+    WorkflowID CHAR(36) NOT NULL,
+    AssemblyFileName VARCHAR(255) NULL,
+    ComponentTypeName VARCHAR(255) NULL
+);
+
+CREATE TABLE Run
+(
+    RunID CHAR(36) NOT NULL PRIMARY KEY,
+    WorkflowID CHAR(36) NOT NULL,
+    SubmitTime DATETIME NULL,
+    ReceiveTime DATETIME NULL,
+    StartTime DATETIME NULL,
+    FinishTime DATETIME NULL,
+    Vars LONGTEXT NULL
+);
+
+DELIMITER //
+
+CREATE PROCEDURE WorkflowGet(pWorkflowID CHAR(36))
+BEGIN
+    SELECT Data FROM Workflow WHERE WorkflowID = pWorkflowID;
+END //
+
+CREATE PROCEDURE WorkflowGetByName(pWorkflowName VARCHAR(255))
+BEGIN
+    SELECT Version, Data FROM Workflow WHERE WorkflowName = pWorkflowName;
+END //
+
+-- every version of the workflow that holds the component
+CREATE PROCEDURE WorkflowGetByComponent(pComponentID CHAR(36))
+BEGIN
+    SELECT v.Version, v.Data
+    FROM Component c
+    JOIN Workflow w ON w.WorkflowID = c.WorkflowID
+    JOIN Workflow v ON v.WorkflowName = w.WorkflowName
+    WHERE c.ComponentID = pComponentID;
+END //
+
+-- every version of the workflow that the run was made from
+CREATE PROCEDURE WorkflowGetByRun(pRunID CHAR(36))
+BEGIN
+    SELECT v.Version, v.Data
+    FROM Run r
+    JOIN Workflow w ON w.WorkflowID = r.WorkflowID
+    JOIN Workflow v ON v.WorkflowName = w.WorkflowName
+    WHERE r.RunID = pRunID;
+END //
+
+CREATE PROCEDURE WorkflowGetAll()
+BEGIN
+    SELECT WorkflowName, Version, Data FROM Workflow;
+END //
+
+-- a row with the same id, or with the same name and version, is replaced
+CREATE PROCEDURE SaveWorkflow(pWorkflowID CHAR(36), pWorkflowName VARCHAR(255), pFileName VARCHAR(255), pVersion VARCHAR(50),
+    pAuthor VARCHAR(255), pCreatedOn DATETIME, pModifiedOn DATETIME, pData LONGTEXT)
+BEGIN
+    REPLACE INTO Workflow (WorkflowID, WorkflowName, FileName, Version, Author, CreatedOn, ModifiedOn, Data)
+    VALUES (pWorkflowID, pWorkflowName, pFileName, pVersion, pAuthor, pCreatedOn, pModifiedOn, pData);
+END //
+
+CREATE PROCEDURE ListWorkflowNames()
+BEGIN
+    SELECT DISTINCT WorkflowName FROM Workflow ORDER BY WorkflowName;
+END //
+
+CREATE PROCEDURE WorkflowDeleteByName(pWorkflowName VARCHAR(255))
+BEGIN
+    DELETE FROM Workflow WHERE WorkflowName = pWorkflowName;
+END //
+
+CREATE PROCEDURE WorkflowDelete(pWorkflowID CHAR(36))
+BEGIN
+    DELETE FROM Workflow WHERE WorkflowID = pWorkflowID;
+END //
+
+CREATE PROCEDURE ComponentInsert(pComponentID CHAR(36), pWorkflowID CHAR(36), pAssemblyFileName VARCHAR(255), pComponentTypeName VARCHAR(255))
+BEGIN
+    INSERT INTO Component (ComponentID, WorkflowID, AssemblyFileName, ComponentTypeName)
+    VALUES (pComponentID, pWorkflowID, pAssemblyFileName, pComponentTypeName);
+END //
+
+CREATE PROCEDURE ComponentGet(pComponentID CHAR(36))
+BEGIN
+    SELECT WorkflowID, AssemblyFileName, ComponentTypeName FROM Component WHERE ComponentID = pComponentID;
+END //
+
+CREATE PROCEDURE ComponentGetByWorkflow(pWorkflowID CHAR(36))
+BEGIN
+    SELECT ComponentID, AssemblyFileName, ComponentTypeName FROM Component WHERE WorkflowID = pWorkflowID;
+END //
+
+CREATE PROCEDURE RunInsert(pRunID CHAR(36), pWorkflowID CHAR(36), pSubmitTime DATETIME, pReceiveTime DATETIME,
+    pStartTime DATETIME, pFinishTime DATETIME, pVars LONGTEXT)
+BEGIN
+    INSERT INTO Run (RunID, WorkflowID, SubmitTime, ReceiveTime, StartTime, FinishTime, Vars)
+    VALUES (pRunID, pWorkflowID, pSubmitTime, pReceiveTime, pStartTime, pFinishTime, pVars);
+END //
+
+DELIMITER ;
