@@ -33,6 +33,18 @@ CREATE TABLE Run
     Vars LONGTEXT NULL
 );
 
+CREATE TABLE WorkflowTrigger
+(
+    ComponentID CHAR(36) NOT NULL PRIMARY KEY,
+    WorkflowID CHAR(36) NOT NULL,
+    TriggerType INT NOT NULL,
+    IsActive BOOLEAN NOT NULL,
+    ActivatedOn DATETIME NOT NULL,
+    Span VARCHAR(50) NOT NULL,
+    LastRunTime DATETIME NULL,
+    NextRunTime DATETIME NULL
+);
+
 DELIMITER //
 
 CREATE PROCEDURE WorkflowGet(pWorkflowID CHAR(36))
@@ -114,6 +126,56 @@ CREATE PROCEDURE RunInsert(pRunID CHAR(36), pWorkflowID CHAR(36), pSubmitTime DA
 BEGIN
     INSERT INTO Run (RunID, WorkflowID, SubmitTime, ReceiveTime, StartTime, FinishTime, Vars)
     VALUES (pRunID, pWorkflowID, pSubmitTime, pReceiveTime, pStartTime, pFinishTime, pVars);
+END //
+
+CREATE PROCEDURE RunUpdate(pRunID CHAR(36), pWorkflowID CHAR(36), pSubmitTime DATETIME, pReceiveTime DATETIME,
+    pStartTime DATETIME, pFinishTime DATETIME, pVars LONGTEXT)
+BEGIN
+    UPDATE Run SET WorkflowID = pWorkflowID, SubmitTime = pSubmitTime, ReceiveTime = pReceiveTime,
+        StartTime = pStartTime, FinishTime = pFinishTime, Vars = pVars
+    WHERE RunID = pRunID;
+END //
+
+CREATE PROCEDURE RunGetByWorkflow(pWorkflowID CHAR(36))
+BEGIN
+    SELECT RunID, WorkflowID, SubmitTime, ReceiveTime, StartTime, FinishTime, Vars FROM Run WHERE WorkflowID = pWorkflowID;
+END //
+
+CREATE PROCEDURE WorkflowTriggerInsert(pComponentID CHAR(36), pWorkflowID CHAR(36), pTriggerType INT, pIsActive BOOLEAN,
+    pActivatedOn DATETIME, pSpan VARCHAR(50), pLastRunTime DATETIME, pNextRunTime DATETIME)
+BEGIN
+    INSERT INTO WorkflowTrigger (ComponentID, WorkflowID, TriggerType, IsActive, ActivatedOn, Span, LastRunTime, NextRunTime)
+    VALUES (pComponentID, pWorkflowID, pTriggerType, pIsActive, pActivatedOn, pSpan, pLastRunTime, pNextRunTime);
+END //
+
+CREATE PROCEDURE WorkflowTriggerUpdate(pComponentID CHAR(36), pIsActive BOOLEAN, pActivatedOn DATETIME, pSpan VARCHAR(50),
+    pLastRunTime DATETIME, pNextRunTime DATETIME)
+BEGIN
+    UPDATE WorkflowTrigger SET IsActive = pIsActive, ActivatedOn = pActivatedOn, Span = pSpan,
+        LastRunTime = pLastRunTime, NextRunTime = pNextRunTime
+    WHERE ComponentID = pComponentID;
+END //
+
+CREATE PROCEDURE WorkflowTriggerGet(pComponentID CHAR(36))
+BEGIN
+    SELECT * FROM WorkflowTrigger WHERE ComponentID = pComponentID;
+END //
+
+CREATE PROCEDURE WorkflowTriggerGetByWorkflow(pWorkflowID CHAR(36))
+BEGIN
+    SELECT * FROM WorkflowTrigger WHERE WorkflowID = pWorkflowID;
+END //
+
+CREATE PROCEDURE DeleteWorkflowTrigger(pComponentID CHAR(36))
+BEGIN
+    DELETE FROM WorkflowTrigger WHERE ComponentID = pComponentID;
+END //
+
+-- called through SqlClient by parameter name, so the parameters keep the code's names and the columns are qualified
+CREATE PROCEDURE WorkflowTriggerExists(ComponentID CHAR(36), WorkflowID CHAR(36), OUT `Exists` BOOLEAN)
+BEGIN
+    SELECT COUNT(*) > 0 INTO `Exists` FROM WorkflowTrigger t
+    WHERE t.ComponentID = ComponentID AND t.WorkflowID = WorkflowID;
 END //
 
 DELIMITER ;
