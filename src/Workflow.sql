@@ -45,6 +45,39 @@ CREATE TABLE WorkflowTrigger
     NextRunTime DATETIME NULL
 );
 
+CREATE TABLE Job
+(
+    JobID CHAR(36) NOT NULL PRIMARY KEY,
+    RunID CHAR(36) NOT NULL,
+    ComponentID CHAR(36) NOT NULL,
+    Dependency TEXT NULL,
+    IsFirstJob BOOLEAN NOT NULL,
+    IsLastJob BOOLEAN NOT NULL,
+    HasError BOOLEAN NOT NULL,
+    Cancelled BOOLEAN NOT NULL,
+    Priority INT NOT NULL,
+    SubmitTime DATETIME NULL,
+    ReceiveTime DATETIME NULL,
+    StartTime DATETIME NULL,
+    FinishTime DATETIME NULL,
+    MachineName VARCHAR(255) NULL,
+    IdentityName VARCHAR(255) NULL
+);
+
+CREATE TABLE Instruction
+(
+    JobID CHAR(36) NOT NULL PRIMARY KEY,
+    ComponentID CHAR(36) NOT NULL,
+    Data LONGTEXT NOT NULL
+);
+
+CREATE TABLE Output
+(
+    JobID CHAR(36) NOT NULL PRIMARY KEY,
+    ComponentID CHAR(36) NOT NULL,
+    Data LONGTEXT NOT NULL
+);
+
 DELIMITER //
 
 CREATE PROCEDURE WorkflowGet(pWorkflowID CHAR(36))
@@ -176,6 +209,94 @@ CREATE PROCEDURE WorkflowTriggerExists(ComponentID CHAR(36), WorkflowID CHAR(36)
 BEGIN
     SELECT COUNT(*) > 0 INTO `Exists` FROM WorkflowTrigger t
     WHERE t.ComponentID = ComponentID AND t.WorkflowID = WorkflowID;
+END //
+
+CREATE PROCEDURE JobInsert(pJobID CHAR(36), pRunID CHAR(36), pComponentID CHAR(36), pDependency TEXT, pIsFirstJob BOOLEAN,
+    pIsLastJob BOOLEAN, pHasError BOOLEAN, pCancelled BOOLEAN, pPriority INT, pSubmitTime DATETIME, pReceiveTime DATETIME,
+    pStartTime DATETIME, pFinishTime DATETIME)
+BEGIN
+    INSERT INTO Job (JobID, RunID, ComponentID, Dependency, IsFirstJob, IsLastJob, HasError, Cancelled, Priority,
+        SubmitTime, ReceiveTime, StartTime, FinishTime)
+    VALUES (pJobID, pRunID, pComponentID, pDependency, pIsFirstJob, pIsLastJob, pHasError, pCancelled, pPriority,
+        pSubmitTime, pReceiveTime, pStartTime, pFinishTime);
+END //
+
+CREATE PROCEDURE JobUpdate(pJobID CHAR(36), pRunID CHAR(36), pComponentID CHAR(36), pDependency TEXT, pIsFirstJob BOOLEAN,
+    pIsLastJob BOOLEAN, pHasError BOOLEAN, pCancelled BOOLEAN, pPriority INT, pSubmitTime DATETIME, pReceiveTime DATETIME,
+    pStartTime DATETIME, pFinishTime DATETIME)
+BEGIN
+    UPDATE Job SET RunID = pRunID, ComponentID = pComponentID, Dependency = pDependency, IsFirstJob = pIsFirstJob,
+        IsLastJob = pIsLastJob, HasError = pHasError, Cancelled = pCancelled, Priority = pPriority, SubmitTime = pSubmitTime,
+        ReceiveTime = pReceiveTime, StartTime = pStartTime, FinishTime = pFinishTime
+    WHERE JobID = pJobID;
+END //
+
+CREATE PROCEDURE JobGet(pJobID CHAR(36))
+BEGIN
+    SELECT * FROM Job WHERE JobID = pJobID;
+END //
+
+-- the code calls it by this name
+CREATE PROCEDURE JobGeByComponent(pComponentID CHAR(36), pRunID CHAR(36))
+BEGIN
+    SELECT * FROM Job WHERE ComponentID = pComponentID AND RunID = pRunID;
+END //
+
+CREATE PROCEDURE JobGetByRun(pRunID CHAR(36))
+BEGIN
+    SELECT * FROM Job WHERE RunID = pRunID;
+END //
+
+-- submitted, not yet received, not cancelled
+CREATE PROCEDURE JobsGetAllQueued()
+BEGIN
+    SELECT * FROM Job WHERE SubmitTime IS NOT NULL AND ReceiveTime IS NULL AND NOT Cancelled;
+END //
+
+CREATE PROCEDURE JobCheckout(pJobID CHAR(36), pReceiveTime DATETIME, pMachineName VARCHAR(255), pIdentityName VARCHAR(255))
+BEGIN
+    UPDATE Job SET ReceiveTime = pReceiveTime, MachineName = pMachineName, IdentityName = pIdentityName WHERE JobID = pJobID;
+END //
+
+CREATE PROCEDURE JobSubmit(pJobID CHAR(36), pSubmitTime DATETIME, pMachineName VARCHAR(255), pIdentityName VARCHAR(255))
+BEGIN
+    UPDATE Job SET SubmitTime = pSubmitTime, MachineName = pMachineName, IdentityName = pIdentityName WHERE JobID = pJobID;
+END //
+
+CREATE PROCEDURE JobCancel(pJobID CHAR(36))
+BEGIN
+    UPDATE Job SET Cancelled = TRUE WHERE JobID = pJobID;
+END //
+
+CREATE PROCEDURE JobsGetFinished(pRunID CHAR(36))
+BEGIN
+    SELECT JobID FROM Job WHERE RunID = pRunID AND FinishTime IS NOT NULL;
+END //
+
+CREATE PROCEDURE RunGetByJob(pJobID CHAR(36))
+BEGIN
+    SELECT r.* FROM Run r JOIN Job j ON j.RunID = r.RunID WHERE j.JobID = pJobID;
+END //
+
+-- one instruction and one output a job
+CREATE PROCEDURE InstructionInsert(pJobID CHAR(36), pComponentID CHAR(36), pData LONGTEXT)
+BEGIN
+    REPLACE INTO Instruction (JobID, ComponentID, Data) VALUES (pJobID, pComponentID, pData);
+END //
+
+CREATE PROCEDURE InstructionGet(pJobID CHAR(36))
+BEGIN
+    SELECT Data FROM Instruction WHERE JobID = pJobID;
+END //
+
+CREATE PROCEDURE OutputInsert(pJobID CHAR(36), pComponentID CHAR(36), pData LONGTEXT)
+BEGIN
+    REPLACE INTO Output (JobID, ComponentID, Data) VALUES (pJobID, pComponentID, pData);
+END //
+
+CREATE PROCEDURE OutputGet(pJobID CHAR(36))
+BEGIN
+    SELECT Data FROM Output WHERE JobID = pJobID;
 END //
 
 DELIMITER ;
