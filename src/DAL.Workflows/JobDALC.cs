@@ -57,7 +57,7 @@ namespace DAL.Workflows
                 bool cancelled = Boolean.Parse(dr["Cancelled"].ToString());
                 System.Threading.ThreadPriority priority = (System.Threading.ThreadPriority)Int32.Parse(dr["Priority"].ToString());
                 DateTime? receiveTime = dr["ReceiveTime"] != DBNull.Value ? DateTime.Parse(dr["ReceiveTime"].ToString()) : new DateTime?();
-                DateTime? submissiontTime = dr["SubmitTime"] != DBNull.Value ? DateTime.Parse(dr["SubmitTime"].ToString()) : new DateTime?();
+                DateTime? submissionTime = dr["SubmitTime"] != DBNull.Value ? DateTime.Parse(dr["SubmitTime"].ToString()) : new DateTime?();
                 DateTime? startTime = dr["StartTime"] != DBNull.Value ? DateTime.Parse(dr["StartTime"].ToString()) : new DateTime?();
                 DateTime? finishTime = dr["FinishTime"] != DBNull.Value ? DateTime.Parse(dr["FinishTime"].ToString()) : new DateTime?();
                 retVal = new DO.Job()
@@ -72,7 +72,7 @@ namespace DAL.Workflows
                     IsLastJob = isLastJob,
                     Priority = priority,
                     ReceiveTime = receiveTime,
-                    SubmissionTime = submissiontTime,
+                    SubmissionTime = submissionTime,
                     StartTime = startTime,
                     FinishTime = finishTime
                 };
@@ -106,7 +106,7 @@ namespace DAL.Workflows
                 bool cancelled = Boolean.Parse(dr["Cancelled"].ToString());
                 System.Threading.ThreadPriority priority = (System.Threading.ThreadPriority)Int32.Parse(dr["Priority"].ToString());
                 DateTime? receiveTime = dr["ReceiveTime"] != DBNull.Value ? DateTime.Parse(dr["ReceiveTime"].ToString()) : new DateTime?();
-                DateTime? submissiontTime = dr["SubmitTime"] != DBNull.Value ? DateTime.Parse(dr["SubmitTime"].ToString()) : new DateTime?();
+                DateTime? submissionTime = dr["SubmitTime"] != DBNull.Value ? DateTime.Parse(dr["SubmitTime"].ToString()) : new DateTime?();
                 DateTime? startTime = dr["StartTime"] != DBNull.Value ? DateTime.Parse(dr["StartTime"].ToString()) : new DateTime?();
                 DateTime? finishTime = dr["FinishTime"] != DBNull.Value ? DateTime.Parse(dr["FinishTime"].ToString()) : new DateTime?();
                 retVal = new DO.Job()
@@ -121,7 +121,7 @@ namespace DAL.Workflows
                     IsLastJob = isLastJob,
                     Priority = priority,
                     ReceiveTime = receiveTime,
-                    SubmissionTime = submissiontTime,
+                    SubmissionTime = submissionTime,
                     StartTime = startTime,
                     FinishTime = finishTime
                 };
@@ -175,7 +175,7 @@ namespace DAL.Workflows
                 bool cancelled = Boolean.Parse(dr["Cancelled"].ToString());
                 System.Threading.ThreadPriority priority = (System.Threading.ThreadPriority)Int32.Parse(dr["Priority"].ToString());
                 DateTime? receiveTime = dr["ReceiveTime"] != DBNull.Value ? DateTime.Parse(dr["ReceiveTime"].ToString()) : new DateTime?();
-                DateTime? submissiontTime = dr["SubmitTime"] != DBNull.Value ? DateTime.Parse(dr["SubmitTime"].ToString()) : new DateTime?();
+                DateTime? submissionTime = dr["SubmitTime"] != DBNull.Value ? DateTime.Parse(dr["SubmitTime"].ToString()) : new DateTime?();
                 DateTime? startTime = dr["StartTime"] != DBNull.Value ? DateTime.Parse(dr["StartTime"].ToString()) : new DateTime?();
                 DateTime? finishTime = dr["FinishTime"] != DBNull.Value ? DateTime.Parse(dr["FinishTime"].ToString()) : new DateTime?();
                 retVal.Add(new DO.Job()
@@ -190,7 +190,7 @@ namespace DAL.Workflows
                     IsLastJob = isLastJob,
                     Priority = priority,
                     ReceiveTime = receiveTime,
-                    SubmissionTime = submissiontTime,
+                    SubmissionTime = submissionTime,
                     StartTime = startTime,
                     FinishTime = finishTime
                 });
@@ -224,7 +224,7 @@ namespace DAL.Workflows
                 bool cancelled = Boolean.Parse(dr["Cancelled"].ToString());
                 System.Threading.ThreadPriority priority = (System.Threading.ThreadPriority)Int32.Parse(dr["Priority"].ToString());
                 DateTime? receiveTime = dr["ReceiveTime"] != DBNull.Value ? DateTime.Parse(dr["ReceiveTime"].ToString()) : new DateTime?();
-                DateTime? submissiontTime = dr["SubmitTime"] != DBNull.Value ? DateTime.Parse(dr["SubmitTime"].ToString()) : new DateTime?();
+                DateTime? submissionTime = dr["SubmitTime"] != DBNull.Value ? DateTime.Parse(dr["SubmitTime"].ToString()) : new DateTime?();
                 DateTime? startTime = dr["StartTime"] != DBNull.Value ? DateTime.Parse(dr["StartTime"].ToString()) : new DateTime?();
                 DateTime? finishTime = dr["FinishTime"] != DBNull.Value ? DateTime.Parse(dr["FinishTime"].ToString()) : new DateTime?();
                 retVal.Add(new DO.Job()
@@ -239,7 +239,7 @@ namespace DAL.Workflows
                     IsLastJob = isLastJob,
                     Priority = priority,
                     ReceiveTime = receiveTime,
-                    SubmissionTime = submissiontTime,
+                    SubmissionTime = submissionTime,
                     StartTime = startTime,
                     FinishTime = finishTime
                 });
