@@ -44,14 +44,13 @@ namespace DAL.Workflows
                 string assemblyFileName = dr["AssemblyFileName"].ToString();
                 string componentTypeName = dr["ComponentTypeName"].ToString();
 
-                ComponentReflector componentReflector = new ComponentReflector
+                instance = new ComponentReflector
                 {
                     ComponentID = componentID,
                     WorkflowID = workflowID,
                     AssemblyFileName = assemblyFileName,
                     ComponentTypeName = componentTypeName
                 };
-                instance = componentReflector;
             }
             dr.Close();
 
