@@ -14,7 +14,7 @@ namespace DAL.Workflows
         {
             string workflowXml = null;
             Database database = DatabaseFactory.CreateDatabase("Workflow");
-            IDataReader rdr = database.ExecuteReader("WorkflowGet", new object[] { workflowID });
+            IDataReader rdr = database.ExecuteReader("WorkflowGet", workflowID);
             if (rdr.Read())
             {
                 workflowXml = (string)rdr["Data"];
@@ -29,7 +29,7 @@ namespace DAL.Workflows
             string xml = null;
 
             Database database = DatabaseFactory.CreateDatabase("Workflow");
-            IDataReader rdr = database.ExecuteReader("WorkflowGetByName", new object[] { workflowName });
+            IDataReader rdr = database.ExecuteReader("WorkflowGetByName", workflowName);
             Dictionary<Version, string> foundWorkflows = new Dictionary<Version, string>();
             while (rdr.Read())
             {
@@ -55,7 +55,7 @@ namespace DAL.Workflows
             string xml = null;
 
             Database database = DatabaseFactory.CreateDatabase("Workflow");
-            IDataReader rdr = database.ExecuteReader("WorkflowGetByComponent", new object[] { componentID });
+            IDataReader rdr = database.ExecuteReader("WorkflowGetByComponent", componentID);
             Dictionary<Version, string> foundWorkflows = new Dictionary<Version, string>();
             while (rdr.Read())
             {
@@ -81,7 +81,7 @@ namespace DAL.Workflows
             string xml = null;
 
             Database database = DatabaseFactory.CreateDatabase("Workflow");
-            IDataReader rdr = database.ExecuteReader("WorkflowGetByRun", new object[] { runID });
+            IDataReader rdr = database.ExecuteReader("WorkflowGetByRun", runID);
             Dictionary<Version, string> foundWorkflows = new Dictionary<Version, string>();
             while (rdr.Read())
             {
@@ -185,13 +185,13 @@ namespace DAL.Workflows
         public static void DeleteWorkflowByName(string workflowName)
         {
             Database database = DatabaseFactory.CreateDatabase("Workflow");
-            database.ExecuteNonQuery("WorkflowDeleteByName", new object[] { workflowName });
+            database.ExecuteNonQuery("WorkflowDeleteByName", workflowName);
         }
 
         public static void DeleteWorkflow(Guid workflowID)
         {
             Database database = DatabaseFactory.CreateDatabase("Workflow");
-            database.ExecuteNonQuery("WorkflowDelete", new object[] { workflowID });
+            database.ExecuteNonQuery("WorkflowDelete", workflowID);
         }
     }
 }
